@@ -1,0 +1,115 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+
+namespace melnolin.Wpf.Controls
+{
+	public class ToolButtonEx : Button{
+
+		private DisabledImage FImage;
+
+		public static readonly DependencyProperty ImageSourceProperty;
+		public static readonly DependencyProperty ImageWidthProperty;
+		public static readonly DependencyProperty ImageHeightProperty;
+
+		public ImageSource ImageSource{
+			get{ return (ImageSource)GetValue( ImageSourceProperty );}
+			set{ SetValue( ImageSourceProperty, value );}
+		}
+		public double ImageWidth{
+			get{ return (double)GetValue( ImageWidthProperty );}
+			set{ SetValue( ImageWidthProperty, value );}
+		}
+		public double ImageHeight{
+			get{ return (double)GetValue( ImageHeightProperty );}
+			set{ SetValue( ImageHeightProperty, value );}
+		}
+
+		static ToolButtonEx(){
+			
+			ImageSourceProperty = DependencyProperty.Register( "ImageSource", typeof( ImageSource ), typeof( ToolButtonEx ),
+				new FrameworkPropertyMetadata( null ) );
+			ImageWidthProperty = DependencyProperty.Register( "ImageWidth", typeof( double ), typeof( ToolButtonEx ),
+				new FrameworkPropertyMetadata( 16.0 ) );
+			ImageHeightProperty = DependencyProperty.Register( "ImageHeight", typeof( double ), typeof( ToolButtonEx ),
+				new FrameworkPropertyMetadata( 16.0 ) );
+
+		}
+
+		private SolidColorBrush FNormalBorderBrush = System.Windows.Media.Brushes.Transparent;
+		private SolidColorBrush FNormalBackgroundBrush = System.Windows.Media.Brushes.Transparent;
+
+		private SolidColorBrush FMouseOverBorderBrush = System.Windows.Media.Brushes.DodgerBlue;
+		private SolidColorBrush FMouseOverBackgroundBrush = System.Windows.Media.Brushes.PaleTurquoise;
+
+		private SolidColorBrush FPressedBorderBrush = System.Windows.Media.Brushes.DodgerBlue;
+		private SolidColorBrush FPressedBackgroundBrush = System.Windows.Media.Brushes.SkyBlue;
+
+		/// <summary>
+		/// 只今、テンプレートの定義内でスタイルに従ったボタンを作成している。
+		/// 円形等のボタンを作りたい場合は、作成時にテンプレートを記述する必要がある。
+		/// </summary>
+		public ToolButtonEx(){
+			var borderFactory = new FrameworkElementFactory( typeof( Border ) );
+			borderFactory.Name = "PART_Border";
+			borderFactory.SetValue( Control.BorderThicknessProperty, new Thickness( 1 ) );
+			borderFactory.SetValue( Control.BackgroundProperty, FNormalBackgroundBrush );
+			borderFactory.SetValue( Control.BorderBrushProperty, FNormalBorderBrush );
+
+			var presenterFactory = new FrameworkElementFactory( typeof( ContentPresenter ) );
+
+			var panelFactory = new FrameworkElementFactory( typeof( Grid ) );
+			panelFactory.AppendChild( borderFactory );
+			panelFactory.AppendChild( presenterFactory );
+
+			var template = new ControlTemplate( typeof( ToolButtonEx ) );
+			template.VisualTree = panelFactory;
+
+			var mouseOverTrigger = new Trigger();
+			mouseOverTrigger.Property = UIElement.IsMouseOverProperty;
+			mouseOverTrigger.Value = true;
+			mouseOverTrigger.Setters.Add( new Setter( Control.BorderBrushProperty, FMouseOverBorderBrush, "PART_Border" ) );
+			mouseOverTrigger.Setters.Add( new Setter( Control.BackgroundProperty, FMouseOverBackgroundBrush, "PART_Border" ) );
+
+			var pressedTrigger = new Trigger();
+			pressedTrigger.Property = Button.IsPressedProperty;
+			pressedTrigger.Value = true;
+			pressedTrigger.Setters.Add( new Setter( Control.BorderBrushProperty, FPressedBorderBrush, "PART_Border" ) );
+			pressedTrigger.Setters.Add( new Setter( Control.BackgroundProperty, FPressedBackgroundBrush, "PART_Border" ) );
+
+			template.Triggers.Add( mouseOverTrigger );
+			template.Triggers.Add( pressedTrigger );
+
+			var style = new Style( typeof( ToolButtonEx ) );
+			style.Setters.Add( new Setter( FrameworkElement.WidthProperty, 22.0 ) );
+			style.Setters.Add( new Setter( FrameworkElement.HeightProperty, 22.0 ) );
+			style.Setters.Add( new Setter( UIElement.SnapsToDevicePixelsProperty, true ) );
+			style.Setters.Add( new Setter( FrameworkElement.OverridesDefaultStyleProperty, true ) );
+			style.Setters.Add( new Setter( Control.TemplateProperty, template ) );
+			Style = style;
+
+			ToolTipService.SetShowOnDisabled( this, true );
+		}
+
+		protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e){
+			base.OnPropertyChanged( e );
+
+			if( e.Property == ImageSourceProperty || e.Property == ImageWidthProperty ||
+				e.Property == ImageHeightProperty ){
+				UpdateImage();
+			}
+		}
+
+		private void UpdateImage(){
+			FImage = new DisabledImage();
+			FImage.Width = ImageWidth;
+			FImage.Height = ImageHeight;
+			FImage.Stretch = Stretch.Uniform;
+			FImage.Source = ImageSource;
+			FImage.VerticalAlignment = System.Windows.VerticalAlignment.Center;
+			FImage.HorizontalAlignment = System.Windows.HorizontalAlignment.Center;
+
+			Content = FImage;
+		}
+	}
+}
