@@ -15,6 +15,7 @@ using System.Text;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
+using TextSearch = melnolin.Wpf.TextEditor.TextSearch;
 
 namespace AvalonEditTest
 {
