@@ -237,6 +237,7 @@ namespace AvalonEditTest
                     statusLabel1.Text = FCurrentFileName;
                     textEditor.Text = string.Empty;
                     textEditor.SyntaxHighlighting = FTxtDefinition;
+                    FCurrentDefinition = null;
                     textEditor.Encoding = Encoding.UTF8;
                     textEditor.WordWrap = true;
                     statusLabel3.Text = textEditor.Encoding.WebName;
@@ -264,6 +265,7 @@ namespace AvalonEditTest
                         else    // 拡張子が txt なら TextFile を選択
                         {
                             textEditor.SyntaxHighlighting = FTxtDefinition;
+                            FCurrentDefinition = null;
                             // 左マージンの折り畳み機能をキャンセル
                             if (FFoldingStrategy != null && FFoldingManager != null)
                             {
@@ -625,6 +627,7 @@ namespace AvalonEditTest
                 // テキストファイル用シンタックスモードの選択
                 case "mnuShowText":
                     textEditor.SyntaxHighlighting = FTxtDefinition;
+                    FCurrentDefinition = null;
                     break;
 
                 // C# シンタックスモードの選択
@@ -755,7 +758,9 @@ namespace AvalonEditTest
                 string[] files = e.Data.GetData(DataFormats.FileDrop, false) as string[];
                 if (files != null)
                 {
-                    textEditor.Load(files[0]);
+                    FCurrentFileName = files[0];
+                    textEditor.Load(FCurrentFileName);
+                    statusLabel1.Text = TextEditorUtility.GetEllipsisFileName(statusBarItem1.ActualWidth, FCurrentFileName, this.FontSize, new Typeface(this.FontFamily, this.FontStyle, this.FontWeight, this.FontStretch), 0);
                 }
             }
         }

@@ -85,7 +85,7 @@ namespace melnolin.Wpf.Controls
 	    private void listBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
 	    {
 	    	ListBox _listBox = sender as ListBox;
-	    	if (_listBox != null)
+	    	if (_listBox != null && _listBox.SelectedIndex >= 0)
 	    	{
 	    		// Items in both lists are the ListBoxItems built by the setup methods, and each
 	    		// Tag holds a Color.
@@ -135,6 +135,7 @@ namespace melnolin.Wpf.Controls
 			Array.Sort(propertyInfos, SortComparison);
 			
 			// 기본색상 리스트를 만든다.
+			lstWebColor.Items.Clear();
 			foreach (PropertyInfo info in propertyInfos)
 			{
 				SolidColorBrush brush = info.GetValue(null, null) as SolidColorBrush;
@@ -188,6 +189,7 @@ namespace melnolin.Wpf.Controls
 			PropertyInfo[] propertyInfos = type.GetProperties(bindingFlags);
 			
 			// 기본색상 리스트를 만든다.
+			lstNameColor.Items.Clear();
 			foreach (PropertyInfo info in propertyInfos)
 			{
 				SolidColorBrush brush = info.GetValue(null, null) as SolidColorBrush;

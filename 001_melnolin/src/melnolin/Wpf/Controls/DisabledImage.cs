@@ -21,7 +21,7 @@ namespace melnolin.Wpf.Controls{
 				var clone = di.Source.Clone();
 				di.Source = new FormatConvertedBitmap( (BitmapSource)clone, PixelFormats.Gray32Float, null, 0 );
 				di.OpacityMask = new ImageBrush( clone );
-			} else{
+			} else if( di.Source is FormatConvertedBitmap ){
 				di.Source = ((FormatConvertedBitmap)di.Source).Source;
 				di.OpacityMask = null;
 			}

@@ -80,14 +80,14 @@ namespace melnolin.Wpf.TextEditor
                 return;
             }
             // Finds the first match starting at or after the caret and then steps back one. With
-            // matches at 3 and 10, a caret at 10 goes to 3, and a caret at 12 falls through to the
-            // last match, 10.
+            // matches at 3 and 10, a caret at 10 goes to 3, and a caret at 12, or at 3 or before,
+            // falls through to the last match, 10.
             result = FSearchRenderer.CurrentResults.FindFirstSegmentWithStartAfter(FTextEditor.TextArea.Caret.Offset);
             if (result != null)
             {
                 result = FSearchRenderer.CurrentResults.GetPreviousSegment(result);
             }
-            else
+            if (result == null)
             {
                 result = FSearchRenderer.CurrentResults.LastSegment;
             }
@@ -100,6 +100,10 @@ namespace melnolin.Wpf.TextEditor
 
         public void Replace()
         {
+            if (FCurrentResult == null)
+            {
+                return;
+            }
             FTextEditor.Document.Replace(FCurrentResult, FReplaceString);
         }
 

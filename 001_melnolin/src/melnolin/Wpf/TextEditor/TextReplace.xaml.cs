@@ -226,8 +226,7 @@ namespace melnolin.Wpf.TextEditor
         	
         	if (_checkBox == null) return;
         	
-        	// Only the Checked event is wired, so these fields change only when a box becomes
-        	// checked.
+        	// Both Checked and Unchecked are wired, so each field follows its box.
         	switch (_checkBox.Name)
         	{
         		case "chkCase":

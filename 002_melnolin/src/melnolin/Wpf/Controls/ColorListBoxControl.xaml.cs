@@ -102,6 +102,7 @@ namespace melnolin.Wpf.Controls
 			// 色の並び替え
 			Array.Sort(properties, SortComparison);
 
+			lstWebColor.Items.Clear();
 			foreach (var info in properties)
 			{
 				var brush = info.GetValue(null, null) as SolidColorBrush;
@@ -138,6 +139,7 @@ namespace melnolin.Wpf.Controls
 			var flags = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public;
 			var properties = type.GetProperties(flags);
 
+			lstNameColor.Items.Clear();
 			foreach (var info in properties)
 			{
 				var brush = info.GetValue(null, null) as SolidColorBrush;

@@ -332,7 +332,7 @@ namespace melnolin.Wpf.TextEditor
         /// <param name="fileName">XSHD ファイルのパス</param>  
         private IHighlightingDefinition GetHighlightDefinition(string fileName)
         {
-            XmlTextReader reader = new XmlTextReader(fileName);
+            using XmlTextReader reader = new XmlTextReader(fileName);
             reader.XmlResolver = null;
             IHighlightingDefinition d = HighlightingLoader.Load(reader, HighlightingManager.Instance);
             reader.Close();
