@@ -275,10 +275,8 @@ namespace melnolin.Wpf.Controls
 			
 			double h, s, l;
 			
-			// minValue receives the largest channel and maxValue the smallest, so the formulas
-			// below use minValue as the maximum.
-			minValue = Math.Max(r, Math.Max(g, b));
-			maxValue = Math.Min(r, Math.Min(g, b));
+			maxValue = Math.Max(r, Math.Max(g, b));
+			minValue = Math.Min(r, Math.Min(g, b));
 			
 			// Equal channels cover the grays, black and white. For example, Gray (128,128,128)
 			// gives l = 128/255 ≈ 0.502 with h and s both 0.
@@ -297,27 +295,27 @@ namespace melnolin.Wpf.Controls
 				
 				if (l < 0.5)
 				{
-					s = (minValue - maxValue) / (minValue + maxValue);
+					s = (maxValue - minValue) / (maxValue + minValue);
 				}
 				else
 				{
-					s = (minValue - maxValue) / (2 - minValue - maxValue);
+					s = (maxValue - minValue) / (2 - maxValue - minValue);
 				}
 				
 				// The largest channel picks the sector: red starts at 0, green at 2, blue at 4,
 				// each shifted by the other two channels. After dividing by 6, a negative hue such
 				// as red with more blue than green wraps by adding 1.
-				if (r == minValue)
+				if (r == maxValue)
 				{
-					h = (g - b) / (minValue - maxValue);
+					h = (g - b) / (maxValue - minValue);
 				}
-				else if (g == minValue)
+				else if (g == maxValue)
 				{
-					h = 2 + (b - r) / (minValue - maxValue);
+					h = 2 + (b - r) / (maxValue - minValue);
 				}
 				else
 				{
-					h = 4 + (r - g) / (minValue - maxValue);
+					h = 4 + (r - g) / (maxValue - minValue);
 				}
 				h /= 6;
 				
