@@ -260,9 +260,9 @@ namespace melnolin.Wpf.TextEditor
 			for (int i = 0; i < keys.Count; i++)
 			{
 				string key = keys[i];
-				string _filePath = (string)ini.ReadValue("SearchString", key, "");
+				string value = (string)ini.ReadValue("SearchString", key, "");
 				
-				FSearchList.Add(_filePath);
+				FSearchList.Add(value);
 			}
 
 			if (FSearchList.Count > 0)
@@ -279,9 +279,9 @@ namespace melnolin.Wpf.TextEditor
 			for (int i = 0; i < keys.Count; i++)
 			{
 				string key = keys[i];
-				string _filePath = (string)ini.ReadValue("ReplaceString", key, "");
+				string value = (string)ini.ReadValue("ReplaceString", key, "");
 				
-				FReplaceList.Add(_filePath);
+				FReplaceList.Add(value);
 			}
 
 			if (FReplaceList.Count > 0)

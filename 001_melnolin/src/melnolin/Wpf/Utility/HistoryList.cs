@@ -73,7 +73,7 @@ namespace melnolin.Wpf.Utility
 		/// <summary>
 		/// 문자열 들을 \n 으로 구분하여 줌......
 		/// </summary>
-		public string GetCommaSeparatedString()
+		public string GetNewLineSeparatedString()
 		{
 			// Joins with "\n" and no trailing separator, e.g. [a,b] gives "a\nb"; GetSplitString
 			// splits it back.

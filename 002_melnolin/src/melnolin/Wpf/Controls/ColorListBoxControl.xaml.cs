@@ -307,15 +307,15 @@ namespace melnolin.Wpf.Controls
 		private Brush GetTextColor(SolidColorBrush brush)
 		{
 			var rgb = brush.Color;
-			var color = Brushes.White;
+			var textBrush = Brushes.White;
 
 			double L = 0.299 * rgb.R + 0.587 * rgb.G + 0.114 * rgb.B;
 			if (L > 128)
 			{
-				color = Brushes.Black;
+				textBrush = Brushes.Black;
 			}
 
-			return color;
+			return textBrush;
 		}
 	}
 }

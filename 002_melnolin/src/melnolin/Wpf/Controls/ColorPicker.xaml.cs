@@ -83,14 +83,14 @@ namespace melnolin.Wpf.Controls
         
         private static void OnSelectedColorChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
-            ColorPicker userControl = (ColorPicker)obj;
+            ColorPicker colorPicker = (ColorPicker)obj;
 
             // Both values unbox to Color because the property is registered with that type, and
             // the args carry SelectedColorChangedEvent so that RaiseEvent knows which event to
             // route.
             RoutedPropertyChangedEventArgs<Color> eventArgs = new RoutedPropertyChangedEventArgs<Color>((Color)args.OldValue, (Color)args.NewValue, ColorPicker.SelectedColorChangedEvent);
 
-            userControl.OnSelectedColorChanged(eventArgs);
+            colorPicker.OnSelectedColorChanged(eventArgs);
         }
 
         protected virtual void OnSelectedColorChanged(RoutedPropertyChangedEventArgs<Color> args)
