@@ -121,7 +121,7 @@ namespace AvalonEditTest
             // 検索文字履歴を保存
             WriteSearchComboBox();
             // IME 状態の監視終了
-            InputMethod.Current.StateChanged -= new InputMethodStateChangedEventHandler(inputMethod_StateChanged); ;
+            InputMethod.Current.StateChanged -= new InputMethodStateChangedEventHandler(inputMethod_StateChanged);
         }
 
         // プレビューキーダウンイベント：ショートカットキーのキー処理
@@ -338,7 +338,7 @@ namespace AvalonEditTest
                 // FlowDocument を保存
                 case "mnuFileSaveFlow":
                     FlowDocument document = TextEditorUtility.GetFlowDocument(textEditor);
-                    TextRange range0 = new TextRange(document.ContentStart, document.ContentEnd);
+                    TextRange range = new TextRange(document.ContentStart, document.ContentEnd);
                     SaveFileDialog dlgSave = new SaveFileDialog();
                     dlgSave.FileName = Path.GetFileNameWithoutExtension(FCurrentFileName) + ".flowpackage";
                     dlgSave.DefaultExt = ".flowpackage";
@@ -349,7 +349,7 @@ namespace AvalonEditTest
                         try
                         {
                             fs = File.Create(fileName);
-                            range0.Save(fs, DataFormats.XamlPackage);   // 拡張子 .flowpackage
+                            range.Save(fs, DataFormats.XamlPackage);   // 拡張子 .flowpackage
                         }
                         catch (Exception ex)
                         {
@@ -365,8 +365,8 @@ namespace AvalonEditTest
 
                 // FlowDocument を保存 XAML
                 case "mnuFileSaveFlowXaml":
-                    FlowDocument document1 = TextEditorUtility.GetFlowDocument(textEditor);
-                    TextRange range = new TextRange(document1.ContentStart, document1.ContentEnd);
+                    FlowDocument documentXaml = TextEditorUtility.GetFlowDocument(textEditor);
+                    TextRange rangeXaml = new TextRange(documentXaml.ContentStart, documentXaml.ContentEnd);
                     SaveFileDialog dlgSaveXaml = new SaveFileDialog();
                     dlgSaveXaml.FileName = Path.GetFileNameWithoutExtension(FCurrentFileName) + ".xaml";
                     dlgSaveXaml.DefaultExt = ".xaml";
@@ -377,7 +377,7 @@ namespace AvalonEditTest
                         try
                         {
                             fs = File.Create(fileName);
-                            range.Save(fs, DataFormats.Xaml);       // 拡張子 .xaml
+                            rangeXaml.Save(fs, DataFormats.Xaml);       // 拡張子 .xaml
                         }
                         catch (Exception ex)
                         {
@@ -562,14 +562,14 @@ namespace AvalonEditTest
                 // 置換ダイアログの表示
                 case "mnuReplace":
                 case "btnReplace":
-                    TextReplace dlg1 = new TextReplace(this, textEditor);
-                    dlg1.SearchString = TextEditorUtility.GetWordFromCaretPosition(textEditor.Document.Text, textEditor.TextArea.Caret.Offset);
-                    if (dlg1.ShowDialog() == true)
+                    TextReplace dlgReplace = new TextReplace(this, textEditor);
+                    dlgReplace.SearchString = TextEditorUtility.GetWordFromCaretPosition(textEditor.Document.Text, textEditor.TextArea.Caret.Offset);
+                    if (dlgReplace.ShowDialog() == true)
                     {
-                        FSearchRenderer = FSearchManager.SearchAll(textEditor, dlg1.SearchString, dlg1.IgnoreCase, dlg1.IsWholeWord, dlg1.SearchMode);
-                        FSearchManager.SearchString = dlg1.SearchString;
-                        FSearchManager.ReplaceString = dlg1.ReplaceString;
-                        if (dlg1.IsReplaceAll)
+                        FSearchRenderer = FSearchManager.SearchAll(textEditor, dlgReplace.SearchString, dlgReplace.IgnoreCase, dlgReplace.IsWholeWord, dlgReplace.SearchMode);
+                        FSearchManager.SearchString = dlgReplace.SearchString;
+                        FSearchManager.ReplaceString = dlgReplace.ReplaceString;
+                        if (dlgReplace.IsReplaceAll)
                         {
                             FSearchManager.ReplaceAll();
                             FSearchManager.Close(textEditor, FSearchRenderer);
