@@ -55,7 +55,7 @@ namespace AvalonEditTest
             #region 各種設定の取得
             XmlIni ini = new XmlIni("AvalonEditTest.xmlini");
 
-            string family = (string)ini.ReadValue("General", "FontFamily", "MS Gothic");
+            string family = ini.ReadValue("General", "FontFamily", "MS Gothic");
             FontFamily ff = new FontFamily(family);
             foreach (FontFamily font in Fonts.SystemFontFamilies)
             {
@@ -77,15 +77,15 @@ namespace AvalonEditTest
             {
                 cmbFontSize.Items.Add(i);
             }
-            int fontSize = (int)ini.ReadValue("General", "FontSize", 13);
+            int fontSize = ini.ReadValue("General", "FontSize", 13);
             cmbFontSize.SelectedIndex = fontSize - 10;
 
-            int TabSize = (int)ini.ReadValue("General", "TabSize", 2);
+            int TabSize = ini.ReadValue("General", "TabSize", 2);
             if (TabSize == 2) { rdTab2.IsChecked = true; }
             else if (TabSize == 4) { rdTab4.IsChecked = true; }
             else { rdTab8.IsChecked = true; }
 
-            string newLine = (string)ini.ReadValue("General", "NewLine", "↵");
+            string newLine = ini.ReadValue("General", "NewLine", "↵");
             if (String.Compare((string)rdNewLine1.Tag, newLine, true) == 0) { rdNewLine1.IsChecked = true; }
             else if (String.Compare((string)rdNewLine2.Tag, newLine, true) == 0) { rdNewLine2.IsChecked = true; }
             else { rdNewLine3.IsChecked = true; }
@@ -94,25 +94,25 @@ namespace AvalonEditTest
 
             FColorList = new List<CustomColor>();
 
-            brush = (SolidColorBrush)ini.ReadValue("Brush", "Background", SystemColors.WindowBrush);
+            brush = ini.ReadValue("Brush", "Background", SystemColors.WindowBrush);
             FColorList.Add(new CustomColor("背景色", brush, 0));
 
-            brush = (SolidColorBrush)ini.ReadValue("Brush", "Foreground", SystemColors.WindowTextBrush);
+            brush = ini.ReadValue("Brush", "Foreground", SystemColors.WindowTextBrush);
             FColorList.Add(new CustomColor("文字色", brush, 1));
 
-            brush = (SolidColorBrush)ini.ReadValue("Brush", "Caret", SystemColors.WindowTextBrush);
+            brush = ini.ReadValue("Brush", "Caret", SystemColors.WindowTextBrush);
             FColorList.Add(new CustomColor("キャレット", brush, 2));
 
-            brush = (SolidColorBrush)ini.ReadValue("Brush", "HyperLink", Brushes.Blue);
+            brush = ini.ReadValue("Brush", "HyperLink", Brushes.Blue);
             FColorList.Add(new CustomColor("メールアドレスおよび URI", brush, 3));
 
-            brush = (SolidColorBrush)ini.ReadValue("Brush", "LineNumber", Brushes.Gray);
+            brush = ini.ReadValue("Brush", "LineNumber", Brushes.Gray);
             FColorList.Add(new CustomColor("行番号", brush, 4));
 
-            brush = (SolidColorBrush)ini.ReadValue("Brush", "NewLine", Brushes.DimGray);
+            brush = ini.ReadValue("Brush", "NewLine", Brushes.DimGray);
             FColorList.Add(new CustomColor("改行文字、スペース、タブ", brush, 5));
 
-            brush = (SolidColorBrush)ini.ReadValue("Brush", "Search", Brushes.Orange);
+            brush = ini.ReadValue("Brush", "Search", Brushes.Orange);
             FColorList.Add(new CustomColor("検索位置の強調表示", brush, 6));
 
             lstColor.ItemsSource = FColorList;
@@ -136,7 +136,7 @@ namespace AvalonEditTest
             textEditor.TextArea.TextView.Margin = new Thickness(4, 2, 0, 0); //左、上、右、下
 
             textEditor.Options.ConvertTabsToSpaces = true;
-            textEditor.Options.IndentationSize = (int)ini.ReadValue("General", "TabSize", 2);
+            textEditor.Options.IndentationSize = ini.ReadValue("General", "TabSize", 2);
             textEditor.Options.InheritWordWrapIndentation = false;
             textEditor.Options.CutCopyWholeLine = false;
             textEditor.Options.NewLine = newLine;

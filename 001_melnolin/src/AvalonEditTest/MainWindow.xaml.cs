@@ -69,7 +69,7 @@ namespace AvalonEditTest
             XmlIni ini = new XmlIni(DEFAULT_INI_FILE);
             ini.SetFormPositionAndSize(this, "General", "MainFormPosition", 100, 100, 600, 400);
             // ファンクションバーの表示制御
-            mnuShowFunctionBar.IsChecked = (bool)ini.ReadValue("General", "FunctionBar", true);
+            mnuShowFunctionBar.IsChecked = ini.ReadValue("General", "FunctionBar", true);
             if (mnuShowFunctionBar.IsChecked)
                 borderFunction.Visibility = Visibility.Visible;
             else
@@ -859,7 +859,7 @@ namespace AvalonEditTest
             List<string> keys = ini.ReadKeys("SimpleSearchString");
             for (int i = 0; i < keys.Count; i++) {
                 string key = keys[i];
-                string value = (string)ini.ReadValue("SimpleSearchString", key, "");
+                string value = ini.ReadValue("SimpleSearchString", key, "");
                 FSearchList.Add(value);
             }
             if (FSearchList.Count > 0) {
@@ -887,17 +887,17 @@ namespace AvalonEditTest
             textEditor.BeginChange();
             // テキストを削除しないと、文字色などの変更が有効にならない (AvalonEdit のバグ?)
             textEditor.Document.Text = string.Empty;
-            textEditor.FontFamily = (FontFamily)ini.ReadValue("General", "FontFamily", new FontFamily("Meiryo UI"));
-            textEditor.FontSize = (double)ini.ReadValue("General", "FontSize", 13.0);
-            textEditor.Options.NewLine = (string)ini.ReadValue("General", "NewLine", "↵");
-            textEditor.Options.IndentationSize = (int)ini.ReadValue("General", "TabSize", 2);
-            textEditor.Background = (SolidColorBrush)ini.ReadValue("Brush", "Background", SystemColors.WindowBrush);
-            textEditor.Foreground = (SolidColorBrush)ini.ReadValue("Brush", "Foreground", SystemColors.WindowTextBrush);
-            textEditor.TextArea.Caret.CaretBrush = (SolidColorBrush)ini.ReadValue("Brush", "Caret", SystemColors.WindowTextBrush);
-            textEditor.TextArea.TextView.LinkTextForegroundBrush = (SolidColorBrush)ini.ReadValue("Brush", "HyperLink", Brushes.Blue);
-            textEditor.TextArea.TextView.NonPrintableCharacterBrush = (SolidColorBrush)ini.ReadValue("Brush", "NewLine", Brushes.DimGray);
-            textEditor.LineNumbersForeground = (SolidColorBrush)ini.ReadValue("Brush", "LineNumber", Brushes.DimGray);
-            textEditor.Options.SearchMarkerBrush = (SolidColorBrush)ini.ReadValue("Brush", "Search", Brushes.Orange);
+            textEditor.FontFamily = ini.ReadValue("General", "FontFamily", new FontFamily("Meiryo UI"));
+            textEditor.FontSize = ini.ReadValue("General", "FontSize", 13.0);
+            textEditor.Options.NewLine = ini.ReadValue("General", "NewLine", "↵");
+            textEditor.Options.IndentationSize = ini.ReadValue("General", "TabSize", 2);
+            textEditor.Background = ini.ReadValue("Brush", "Background", SystemColors.WindowBrush);
+            textEditor.Foreground = ini.ReadValue("Brush", "Foreground", SystemColors.WindowTextBrush);
+            textEditor.TextArea.Caret.CaretBrush = ini.ReadValue("Brush", "Caret", SystemColors.WindowTextBrush);
+            textEditor.TextArea.TextView.LinkTextForegroundBrush = ini.ReadValue("Brush", "HyperLink", Brushes.Blue);
+            textEditor.TextArea.TextView.NonPrintableCharacterBrush = ini.ReadValue("Brush", "NewLine", Brushes.DimGray);
+            textEditor.LineNumbersForeground = ini.ReadValue("Brush", "LineNumber", Brushes.DimGray);
+            textEditor.Options.SearchMarkerBrush = ini.ReadValue("Brush", "Search", Brushes.Orange);
             // テキストを復帰
             textEditor.Document.Text = backupText;
             textEditor.EndChange();

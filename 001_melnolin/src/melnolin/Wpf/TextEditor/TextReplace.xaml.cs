@@ -260,7 +260,7 @@ namespace melnolin.Wpf.TextEditor
 			for (int i = 0; i < keys.Count; i++)
 			{
 				string key = keys[i];
-				string value = (string)ini.ReadValue("SearchString", key, "");
+				string value = ini.ReadValue("SearchString", key, "");
 				
 				FSearchList.Add(value);
 			}
@@ -279,7 +279,7 @@ namespace melnolin.Wpf.TextEditor
 			for (int i = 0; i < keys.Count; i++)
 			{
 				string key = keys[i];
-				string value = (string)ini.ReadValue("ReplaceString", key, "");
+				string value = ini.ReadValue("ReplaceString", key, "");
 				
 				FReplaceList.Add(value);
 			}

@@ -53,8 +53,8 @@ namespace melnolin.Wpf.TextEditor
         {
             XmlIni ini = new XmlIni(INI_FILE);
             ini.SetFormPositionAndSize(this, GENERAL_SEC, FORM_POS_KEY, 100, 100, 700, 400);
-            FEditorBackground = (SolidColorBrush)ini.ReadValue(GENERAL_SEC, BACKGROUND_KEY, SystemColors.WindowBrush);            
-            FEditorForeground = (SolidColorBrush)ini.ReadValue(GENERAL_SEC, FOREGROUND_KEY, SystemColors.ControlTextBrush);
+            FEditorBackground = ini.ReadValue(GENERAL_SEC, BACKGROUND_KEY, SystemColors.WindowBrush);            
+            FEditorForeground = ini.ReadValue(GENERAL_SEC, FOREGROUND_KEY, SystemColors.ControlTextBrush);
             if(FEditorBackground == null) FEditorBackground = SystemColors.WindowBrush;
             if(FEditorForeground == null) FEditorForeground = SystemColors.ControlTextBrush;
             FForegroundPopup = new ColorPopup();
