@@ -271,7 +271,6 @@ namespace melnolin.Wpf.Controls
 			
 			double minValue;
 			double maxValue;
-			double delta;
 			
 			double h, s, l;
 			
